@@ -1,0 +1,9 @@
+using System;
+
+namespace VentureLibrary.Classes
+{
+  public class LaunchUriEventArgs : EventArgs
+  {
+        public Uri Uri { get; set; }
+  }
+}
