@@ -86,6 +86,7 @@ namespace CommandLineVenture
                         switch (keypressed)
                         {
                             case 'x':
+                                Environment.Exit(0);
                                 continue;
 
                             case 'a':
@@ -96,21 +97,7 @@ namespace CommandLineVenture
                             case 'f':
                                 // clicked a link
                                 SetForegroundColour("CYAN");
-                                {
-                                    Link link = Engine.CurrentPage.Links[
-                                        (keypressed - 0x61).ToString()];
-                                    
-                                    Console.WriteLine("\n{0}",link.LinkText);
-
-                                    if (link.LinkText.StartsWith("http"))
-                                    {
-                                        Process p  = new Process();                                                        
-                                        ProcessStartInfo info = new ProcessStartInfo(link.LinkText);
-                                        info.UseShellExecute = true;
-                                        p.StartInfo = info;
-                                        p.Start();
-                                    }
-                                }
+                                Engine.LinkVisited("LINK" + (keypressed - 0x61));
                                 ResetForegroundColour();
 
                                 continue;
@@ -221,10 +208,10 @@ namespace CommandLineVenture
                 {
                     switch (link.Type)
                     {
-                        case Link.LinkType.Examine:
+                        case Link.LinkType.Popup:
                             Console.WriteLine("{0} - Examine {1}", currentLetterReference++, link.DisplayText);
                             break;
-                        case Link.LinkType.Portal:
+                        case Link.LinkType.Url:
                             Console.WriteLine("{0} - Go to {1}", currentLetterReference++, link.DisplayText);
                             break;
                     }

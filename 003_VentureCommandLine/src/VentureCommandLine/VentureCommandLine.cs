@@ -23,7 +23,10 @@ namespace CommandLineVenture
             Engine.LostEventHandler += Engine_Lost;
             Engine.WonEventHandler += Engine_Won;
             Engine.NextPageEventHandler += Engine_NextPage;
-            Engine.Initialize(fileName);
+            Engine.GameFile = fileName.FullName;
+            Engine.SaveFile = Engine.GameFile.Replace(GameEngine.GameFileExtension, GameEngine.SaveFileExtension);
+            Engine.CharacterFile = "character.txt";
+            Engine.Initialize();
             ValidateGameDetails();
             ShowTitleScreen();            
 
@@ -42,6 +45,7 @@ namespace CommandLineVenture
                         switch (input)
                         {
                             case 'x':
+                                Environment.Exit(0);
                                 continue;
                             case 'a':
                             case 'b':
@@ -50,7 +54,7 @@ namespace CommandLineVenture
                             case 'e':
                             case 'f':
                                 Console.ForegroundColor = ConsoleColor.Cyan;
-                                var theLink = Engine.CurrentPage.Links[(input - 97).ToString()]; //Links names start at 'a'
+                                var theLink = Engine.CurrentPage.Links["LINK" + (input - 97)]; //Links names start at 'a'
                                 Console.WriteLine("\n{0}", theLink.LinkText);
                                 if (theLink.LinkText.StartsWith("http"))
                                     Process.Start(new ProcessStartInfo(theLink.LinkText) {UseShellExecute = true});
@@ -59,7 +63,7 @@ namespace CommandLineVenture
                             case 'l':
                                 ResetForegroundColour();
                                 Engine.LoadGame();
-                                Engine.GotoPageNumber(Engine.GameDetails.GameState.CurrentPage);
+                                Engine.GotoPageNumber(Engine.GameDetails.GameState.CurrentPageNumber);
                                 Console.WriteLine("\nGame Loaded");
                                 gotoNextPage = true;
                                 break;
@@ -114,10 +118,10 @@ namespace CommandLineVenture
                 foreach (var link in Engine.CurrentPage.Links.Values)
                     switch (link.Type)
                     {
-                        case Link.LinkType.InLine:
+                        case Link.LinkType.Popup:
                             Console.WriteLine("{0} - Examine {1}", index++, link.DisplayText);
                             break;
-                        case Link.LinkType.Weblink:
+                        case Link.LinkType.Url:
                             Console.WriteLine("{0} - Go to {1}", index++, link.DisplayText);
                             break;
                     }

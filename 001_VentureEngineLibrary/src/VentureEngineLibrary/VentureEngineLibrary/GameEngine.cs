@@ -87,6 +87,7 @@ namespace VentureLibrary.Classes
 
             }
             CurrentPage = new Page {
+                Id = nextPageNo,
                 Bypass = thisPage.Bypass,
                 Options = GenerateOptions(),
                 Links = GenerateLinks(),
@@ -159,7 +160,9 @@ namespace VentureLibrary.Classes
 
         public void Restart()
         {
-            throw new NotImplementedException("Restart is not yet implemented.");
+            GameDetails = new GameDetails();
+            Initialize();
+            GotoPageNumber(0);
         }
 
         protected virtual void OnGameLost(EventArgs e)
