@@ -116,6 +116,9 @@ namespace VentureEngineLibrary.Tests
             engine.LinkVisited("LINK1");
             Assert.Equal(new Uri("https://example.com/cave-map"), address);
             Assert.Equal("11", Value(engine, "GOLD"));
+
+            engine.LinkVisited("LINK2");
+            Assert.Equal("11", Value(engine, "GOLD"));
         }
 
         [Fact]

@@ -53,8 +53,9 @@ namespace CommandLineVenture
                             case 'd':
                             case 'e':
                             case 'f':
+                                if (!Engine.CurrentPage.Links.TryGetValue("LINK" + (input - 97), out var theLink)) //Links names start at 'a'
+                                    continue;
                                 Console.ForegroundColor = ConsoleColor.Cyan;
-                                var theLink = Engine.CurrentPage.Links["LINK" + (input - 97)]; //Links names start at 'a'
                                 Console.WriteLine("\n{0}", theLink.LinkText);
                                 if (theLink.LinkText.StartsWith("http"))
                                     Process.Start(new ProcessStartInfo(theLink.LinkText) {UseShellExecute = true});

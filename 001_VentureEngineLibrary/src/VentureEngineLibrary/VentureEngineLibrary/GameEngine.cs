@@ -139,7 +139,8 @@ namespace VentureLibrary.Classes
 
         public void LinkVisited(string linkName)
         {
-            var link = CurrentPage.Links[linkName];
+            if (!CurrentPage.Links.TryGetValue(linkName, out var link))
+                return;
             if (link.LinkText.StartsWith("http"))
             {
                 OnLaunchUrl(new LaunchUriEventArgs { Uri = new Uri(link.LinkText) });
