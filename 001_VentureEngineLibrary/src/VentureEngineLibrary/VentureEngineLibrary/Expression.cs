@@ -21,8 +21,7 @@ namespace VentureLibrary.Classes
         public override object EvaluateExpression(Dictionary<string,Variable> variables)
         {
             NCalc2.Expression e = new NCalc2.Expression(PrepareExpression(variables));
-            string result = e.Evaluate().ToString();
-            return result;
+            return e.Evaluate().ToString();
         }
     }
 }

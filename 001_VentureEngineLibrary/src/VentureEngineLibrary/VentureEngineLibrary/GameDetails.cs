@@ -169,11 +169,11 @@ namespace VentureLibrary.Classes
                 }
                 foreach (var link in page.Links.Values)
                 {
-                    foreach (var postExpression in link.Expressions)
+                    foreach (var linkExpression in link.Expressions)
                     {
-                        if (!this.GameState.Variables.Keys.Contains(postExpression.Target))
+                        if (!this.GameState.Variables.Keys.Contains(linkExpression.Target))
                         {
-                            errors.Add($"Page:{page.Id} Link:{link.DisplayText} Pre:{postExpression.ExpressionString} Invalid target {postExpression.Target}");
+                            errors.Add($"Page:{page.Id} Link:{link.DisplayText} Pre:{linkExpression.ExpressionString} Invalid target {linkExpression.Target}");
                         }
                     }
                 }

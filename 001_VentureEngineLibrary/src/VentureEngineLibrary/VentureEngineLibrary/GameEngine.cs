@@ -81,8 +81,7 @@ namespace VentureLibrary.Classes
             {
                 foreach( Expression expression in thisPage.PreExpressions)
                 {
-                    var str = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
-                    GetVariable(expression.Target).Value = str;
+                    GetVariable(expression.Target).Value = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
                 }
 
             }
@@ -101,13 +100,12 @@ namespace VentureLibrary.Classes
             {
                 foreach (Expression expression in thisPage.PostExpressions)
                 {
-                    var str = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
-                    GetVariable(expression.Target).Value = str;
+                    GetVariable(expression.Target).Value = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
                 }
             }
             OnNextPage(EventArgs.Empty);
             if (thisPage.Lost) OnGameLost(EventArgs.Empty);
-            if (thisPage.Won) OnGameLWon(EventArgs.Empty);
+            if (thisPage.Won) OnGameWon(EventArgs.Empty);
         }
 
         private void AddTextToTranscript(string text)
@@ -119,8 +117,7 @@ namespace VentureLibrary.Classes
         {
             using (StreamWriter outputFile = new StreamWriter(SaveFile))
             {
-                string jsonString;
-                jsonString = JsonSerializer.Serialize(GameDetails.GameState, (JsonSerializerOptions)null);
+                string jsonString = JsonSerializer.Serialize(GameDetails.GameState);
                 outputFile.Write(jsonString);
             }
         }
@@ -129,9 +126,9 @@ namespace VentureLibrary.Classes
         {
             if (File.Exists(SaveFile))
             {
-                using (StreamReader outputFile = new StreamReader(SaveFile))
+                using (StreamReader inputFile = new StreamReader(SaveFile))
                 {
-                    string jsonString = outputFile.ReadToEnd();
+                    string jsonString = inputFile.ReadToEnd();
                     GameDetails.GameState = JsonSerializer.Deserialize<GameState>(jsonString);
                 }
             }
@@ -153,8 +150,7 @@ namespace VentureLibrary.Classes
             {
                 foreach (Expression expression in link.Expressions)
                 {
-                    var str = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
-                    GetVariable(expression.Target).Value = str;
+                    GetVariable(expression.Target).Value = (string)expression.EvaluateExpression(GameDetails.GameState.Variables);
                 }
             }
         }
@@ -171,7 +167,7 @@ namespace VentureLibrary.Classes
             LostEventHandler?.Invoke(this, e);
         }
 
-        protected virtual void OnGameLWon(EventArgs e)
+        protected virtual void OnGameWon(EventArgs e)
         {
             WonEventHandler?.Invoke(this, e);
         }
@@ -271,9 +267,9 @@ namespace VentureLibrary.Classes
         private Dictionary<string, Link> GenerateLinks()
         {
             Dictionary<string, Link> links = new Dictionary<string, Link>();
-            foreach (Link option in GetCurrentPage().Links.Values)
+            foreach (Link link in GetCurrentPage().Links.Values)
             {
-                links.Add($"LINK{option.Id}", option);
+                links.Add($"LINK{link.Id}", link);
             }
 
 

@@ -76,15 +76,15 @@ namespace VentureLibrary.Classes
         return fString;
     }
 
-    public string WordWrap(string text1)
+    public string WordWrap(string text)
     {
-      var lines = new List<string>(text1.Split(new string[] { Environment.NewLine }, StringSplitOptions.None));
+      var lines = new List<string>(text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None));
 
       var list = new List<string>();
       foreach (string s in lines)
       {
         int index = 0;
-        var y = new char[4]; y[0] = ' '; y[1] = '\r'; y[2] = '\n'; y[3] = '\t';
+        var trimChars = new[] { ' ', '\r', '\n', '\t' };
         if (s.Length < NumberOfColumns)
         {
           list.Add(s);
@@ -96,14 +96,15 @@ namespace VentureLibrary.Classes
           int newIndex = index + NumberOfColumns > s.Length ? s.Length:
              s.LastIndexOfAny(new[] { ' ', ',', '.', '?', '!', ':', ';', '-', '\n', '\r', '\t' }, Math.Min(s.Length - 1, index + NumberOfColumns)) + 1;
           if (newIndex <= index) newIndex = Math.Min(index + NumberOfColumns, s.Length);
-          list.Add(s.Substring(index, newIndex - index).Trim(y));
+          list.Add(s.Substring(index, newIndex - index).Trim(trimChars));
           index = newIndex;
         }
         while (index < s.Length);
 
       }
 
-      return String.Join(Environment.NewLine, list);    }
+      return String.Join(Environment.NewLine, list);
+    }
 
      
   }
