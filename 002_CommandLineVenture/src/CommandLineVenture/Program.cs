@@ -97,7 +97,7 @@ namespace CommandLineVenture
                             case 'f':
                                 // clicked a link
                                 SetForegroundColour("CYAN");
-                                Engine.LinkVisited("LINK" + (keypressed - 0x61));
+                                Engine.LinkVisited("LINK" + (keypressed - 'a'));
                                 ResetForegroundColour();
 
                                 continue;
@@ -237,9 +237,9 @@ namespace CommandLineVenture
 
                 int i = 1;
 
-                foreach (Option t in Engine.CurrentPage.Options)
+                foreach (Option option in Engine.CurrentPage.Options)
                 {
-                    Console.WriteLine(string.Format("{0} - {1}", i++, t.Caption));
+                    Console.WriteLine(string.Format("{0} - {1}", i++, option.Caption));
                 }
             }
 

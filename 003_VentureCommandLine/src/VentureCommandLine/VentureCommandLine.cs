@@ -53,7 +53,7 @@ namespace CommandLineVenture
                             case 'd':
                             case 'e':
                             case 'f':
-                                if (!Engine.CurrentPage.Links.TryGetValue("LINK" + (input - 97), out var theLink)) //Links names start at 'a'
+                                if (!Engine.CurrentPage.Links.TryGetValue("LINK" + (input - 'a'), out var theLink)) //Links names start at 'a'
                                     continue;
                                 Console.ForegroundColor = ConsoleColor.Cyan;
                                 Console.WriteLine("\n{0}", theLink.LinkText);
@@ -178,8 +178,8 @@ namespace CommandLineVenture
 
         private static void ProcessColour(string pageText)
         {
-            string[] captions = pageText.Split('*');
-            foreach (string text in captions)
+            string[] parts = pageText.Split('*');
+            foreach (string text in parts)
                 switch (text)
                 {
                     case "RED":
